@@ -1,0 +1,165 @@
+using System;
+using System.Linq;
+using System.Security.AccessControl;
+using Microsoft.Win32;
+
+namespace IPictPlugin
+{
+    /* 
+     * Registry format
+     * [HKEY_CURRENT_USER\Software\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}]
+     * "UserEmail"		= ""
+	 * "UserID"			= ""
+	 * "UserPassword"	= ""
+	 * "PrimaryServerAddress"		= "http://<host>:{0}/gtg/service/find"
+	 * "PrimaryServerPort"			= "8080"	
+     */
+	internal class RegistryManager
+	{
+        #region Fields
+        private static RegistryManager instance;
+
+        #endregion
+
+        #region Properties
+        public static RegistryManager Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new RegistryManager();
+                }
+                return instance;
+            }
+        }
+
+        #endregion
+
+        #region constructor
+        public RegistryManager()
+        {
+
+        }
+
+        #endregion
+
+        #region methods
+
+
+		public string GetWSUri()
+		{
+			const string primaryAdress = "http://geotag-service.example:8080/gtg/service/find";
+
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			if (key != null)
+			{
+				var primaryAdressRegistry = (string)key.GetValue("PrimaryServerAddress");
+				var primaryAdressPort = (string)key.GetValue("PrimaryServerPort");
+				if (!String.IsNullOrEmpty(primaryAdressRegistry) && primaryAdressRegistry.Contains("{0}") && !String.IsNullOrEmpty(primaryAdressPort))
+				{
+					return String.Format(primaryAdressRegistry, primaryAdressPort);
+				}
+			}
+			return primaryAdress;
+		}
+
+        public string GetUsersEmail()
+        {
+            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+            if (key != null)
+            {
+                var email = (string)key.GetValue("UserEmail");
+		        return email;
+            }
+            else
+                return null;
+        }
+
+		public string GetUserID()
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			if (key != null)
+			{
+				var uid = (string)key.GetValue("UserID");
+				return uid;
+			}
+			else
+				return null;
+		}
+
+		public string GetUserPassword()
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			if (key != null)
+			{
+				var pswd = (string)key.GetValue("UserPassword");
+				return pswd;
+			}
+			else
+				return null;
+		}
+
+		public string GetDebugPath()
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			if (key != null)
+			{
+				var debugPath = (string)key.GetValue("DebugFile");
+				return debugPath;
+			}
+			else
+				return null;
+		}
+
+		public bool IsDebug()
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			if (key != null)
+			{
+				var debug = (string)key.GetValue("Debug");
+				var debugNumber = 0;
+				if (!String.IsNullOrEmpty(debug) && Int32.TryParse(debug,out debugNumber))
+				{
+					return debugNumber == 1;
+				}
+			}
+			return false;
+		}
+
+	    public bool SaveUserEmail(string email)
+	    {
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
+		    if(key != null)
+		    {
+			    key.SetValue("UserEmail", email);
+				return true;
+		    }
+		    return false;
+	    }
+
+		public bool SaveUserID(string userID)
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
+			if(key != null)
+			{
+				key.SetValue("UserID", userID);
+				return true;
+			}
+			return false;
+		}
+
+		public bool SaveUserPassword(string password)
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
+			if(key != null)
+			{
+				key.SetValue("UserPassword", password);
+				return true;
+			}
+			return false;
+		}
+
+        #endregion
+    }
+}
