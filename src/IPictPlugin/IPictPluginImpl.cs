@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Drawing;
 using System.Runtime.InteropServices;
 
-using Microsoft.PhotoGallery.Plugins;
 using System.Runtime.InteropServices.ComTypes;
 using log4net;
 using log4net.Config;
@@ -69,7 +68,7 @@ namespace IPictPlugin
 			
 			FORMATETC format = new FORMATETC();
 			System.Text.StringBuilder formattedName = new System.Text.StringBuilder();
-			format.cfFormat = (short)CLIPFORMAT.CF_HDROP;
+			format.cfFormat = Constants.CF_HDROP;
 			format.dwAspect = System.Runtime.InteropServices.ComTypes.DVASPECT.DVASPECT_CONTENT;
 			format.lindex = -1;
 			format.tymed = System.Runtime.InteropServices.ComTypes.TYMED.TYMED_HGLOBAL;
