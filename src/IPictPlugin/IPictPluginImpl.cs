@@ -81,7 +81,7 @@ namespace IPictPlugin
 				var files = new List<string>();
 				for (int i = 0; i < (long)count; i++)
 				{
-					System.Text.StringBuilder itemName = new System.Text.StringBuilder();
+					System.Text.StringBuilder itemName = new System.Text.StringBuilder(499);
 					DragQueryFile(medium.unionmember, i, itemName, 499);
 					files.Add(itemName.ToString());
 					logger.Debug("file to process :"+itemName);

@@ -129,6 +129,7 @@ namespace IPictPlugin
                     sourceImageStream.Dispose();
 
                     sourceImageStream = null;
+                    File.Delete(tempFile);
                 }
 
                 decoder         = null;
