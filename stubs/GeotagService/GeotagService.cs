@@ -3,6 +3,7 @@
 // and, with withEvents=true and a date, that place's events of that day from events.txt.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -52,24 +53,23 @@ namespace GeotagService
 				}
 				var found = context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath == "/gtg/service/find";
 				context.Response.StatusCode = found ? 200 : 404;
-				var body = Encoding.UTF8.GetBytes(found ? Find(context.Request.QueryString["email"], context.Request.QueryString["latitude"],
-					context.Request.QueryString["longitude"], context.Request.QueryString["date"], context.Request.QueryString["withEvents"] == "true") : string.Empty);
+				var body = Encoding.UTF8.GetBytes(found ? Find(context.Request.QueryString) : string.Empty);
 				context.Response.ContentType = "text/xml";
 				context.Response.OutputStream.Write(body, 0, body.Length);
 				context.Response.Close();
 			}
 		}
 
-		private string Find(string email, string latitude, string longitude, string date, bool withEvents)
+		private string Find(NameValueCollection query)
 		{
-			if (String.IsNullOrEmpty(email))
+			if (String.IsNullOrEmpty(query["email"]))
 			{
 				return "<response><status>FAIL</status><error>email is required</error></response>";
 			}
 			var keywords = new List<string>();
 			double lat, lon;
-			if (Double.TryParse(latitude, NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
-				&& Double.TryParse(longitude, NumberStyles.Float, CultureInfo.InvariantCulture, out lon))
+			if (Double.TryParse(query["latitude"], NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
+				&& Double.TryParse(query["longitude"], NumberStyles.Float, CultureInfo.InvariantCulture, out lon))
 			{
 				var place = ReadData("places.txt")
 					.OrderBy(p => Math.Pow(Double.Parse(p[2], CultureInfo.InvariantCulture) - lat, 2) + Math.Pow(Double.Parse(p[3], CultureInfo.InvariantCulture) - lon, 2))
@@ -77,10 +77,11 @@ namespace GeotagService
 				keywords.Add(place[0]);
 				keywords.Add(place[1]);
 				DateTime day;
-				if (withEvents && DateTime.TryParseExact(date, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out day))
+				if (query["withEvents"] == "true" && DateTime.TryParseExact(query["date"], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out day))
 				{
+					var dayString = day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 					keywords.AddRange(ReadData("events.txt")
-						.Where(e => e[0] == day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) && e[1] == place[0])
+						.Where(e => e[0] == dayString && e[1] == place[0])
 						.Select(e => e[2]));
 				}
 			}
