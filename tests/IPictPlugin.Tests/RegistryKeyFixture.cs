@@ -9,14 +9,9 @@ namespace IPictPlugin.Tests
 	{
 	}
 
-	// Creates the plug-in's key for the tests of the "Registry" collection and removes it after.
+	// Creates the plug-in's key (Reset, called by each test class) for the tests of the "Registry" collection and removes it after.
 	public class RegistryKeyFixture : IDisposable
 	{
-		public RegistryKeyFixture()
-		{
-			Reset();
-		}
-
 		public void Reset()
 		{
 			Remove();
