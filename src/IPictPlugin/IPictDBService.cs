@@ -51,6 +51,7 @@ namespace IPictPlugin
 				var response = (HttpWebResponse) request.GetResponse();
 				if (response != null)
 				{
+					response.Close();
 					logger.Info("ping services successfull");
 					return true;
 				}

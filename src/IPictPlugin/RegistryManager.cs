@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Security.AccessControl;
+using System.Security.Cryptography;
+using System.Text;
 using Microsoft.Win32;
 
 namespace IPictPlugin
@@ -10,7 +12,7 @@ namespace IPictPlugin
      * [HKEY_CURRENT_USER\Software\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}]
      * "UserEmail"		= ""
 	 * "UserID"			= ""
-	 * "UserPassword"	= ""
+	 * "UserPassword"	= ""	(saved as bytes protected for the current user)
 	 * "PrimaryServerAddress"		= "http://<host>:{0}/gtg/service/find"
 	 * "PrimaryServerPort"			= "8080"	
      */
@@ -93,8 +95,9 @@ namespace IPictPlugin
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
 			if (key != null)
 			{
-				var pswd = (string)key.GetValue("UserPassword");
-				return pswd;
+				var pswd = key.GetValue("UserPassword");
+				var protectedPswd = pswd as byte[];
+				return protectedPswd != null ? Encoding.UTF8.GetString(ProtectedData.Unprotect(protectedPswd, null, DataProtectionScope.CurrentUser)) : (string)pswd;
 			}
 			else
 				return null;
@@ -154,7 +157,7 @@ namespace IPictPlugin
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
 			if(key != null)
 			{
-				key.SetValue("UserPassword", password);
+				key.SetValue("UserPassword", ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
 				return true;
 			}
 			return false;

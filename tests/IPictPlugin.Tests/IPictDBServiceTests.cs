@@ -41,7 +41,10 @@ namespace IPictPlugin.Tests
 			service.Start(port);
 			try
 			{
-				Assert.True(IPictDBService.Instance.PingServices());
+				for (var attempt = 0; attempt < 3; attempt++)
+				{
+					Assert.True(IPictDBService.Instance.PingServices());
+				}
 			}
 			finally
 			{

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using log4net;
+using Microsoft.Win32;
 using Xunit;
 
 namespace IPictPlugin.Tests
@@ -26,6 +27,10 @@ namespace IPictPlugin.Tests
 			Assert.Equal("user@example.com", RegistryManager.Instance.GetUsersEmail());
 			Assert.Equal("user1", RegistryManager.Instance.GetUserID());
 			Assert.Equal("secret", RegistryManager.Instance.GetUserPassword());
+			using (var plugin = Registry.CurrentUser.OpenSubKey(Constants.RegKey))
+			{
+				Assert.NotEqual<object>("secret", plugin.GetValue("UserPassword"));
+			}
 		}
 
 		[Fact]

@@ -164,6 +164,7 @@ namespace IPictPlugin
 
              BitmapEncoder outputImageStream = GetEncoder();
 
+             var isSaved = false;
              try
              {
                 if (outputImageStream != null)
@@ -175,10 +176,15 @@ namespace IPictPlugin
                         outputImageStream.Save(outputStream);
                     }
                 }
+                isSaved = true;
              }
              finally
              {
                 sourceImageStream.Close();
+                if (!isSaved)
+                {
+                    File.Copy(tempFile, fileWrapper.Filename, true);
+                }
                 File.Delete(tempFile);
              }
           }

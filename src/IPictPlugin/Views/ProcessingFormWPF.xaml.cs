@@ -77,7 +77,7 @@ namespace IPictPlugin.Views
 				try
 				{
 					int increment = 100 / listOfFiles.Count;
-					for (i = 0; i < listOfFiles.Count; i++)
+					for (i = 0; i < listOfFiles.Count && !worker.CancellationPending; i++)
 					{
 						ImageFileWrapper file = listOfFiles[i];
 						MetadataProcessor.Instance.ProcessImage(file);
@@ -104,6 +104,8 @@ namespace IPictPlugin.Views
 				}
 				catch (Exception exc)
 				{
+					isException = true;
+					MessageBox.Show(exc.Message, Constants.CapWindowTitle, MessageBoxButton.OK, MessageBoxImage.Error);
 					logger.Error("application failed with message : " + exc.Message + Environment.NewLine + "StackTrace : "+exc.StackTrace);
 				}
 			}
