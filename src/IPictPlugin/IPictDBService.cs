@@ -128,20 +128,20 @@ namespace IPictPlugin
         {
             var requestUri = new StringBuilder();
 			requestUri.Append(RegistryManager.Instance.GetWSUri());
-            requestUri.Append(String.Format("?email={0}", Uri.EscapeDataString(email ?? string.Empty)));
+            requestUri.Append(String.Format(Constants.WSBaseQueryString, Uri.EscapeDataString(email ?? string.Empty)));
             if (latitude != null && longtitude != null)
             {
                 var latVal = GetDoubleValueInProperFormat(latitude.Value);
                 var lonVal = GetDoubleValueInProperFormat(longtitude.Value);
-                requestUri.Append(String.Format("&latitude={0}", latVal));
-                requestUri.Append(String.Format("&longitude={0}", lonVal));
+                requestUri.Append(String.Format(Constants.WSLatitudeParam, latVal));
+                requestUri.Append(String.Format(Constants.WSLongtitudeParam, lonVal));
             }
             var properDate = GetProperDateString(dateTime);
             if (!string.IsNullOrEmpty(properDate))
             {
-                requestUri.Append(String.Format("&date={0}", properDate));
+                requestUri.Append(String.Format(Constants.WSDateTimeTakenParam, properDate));
             }
-            requestUri.Append("&withEvents=true");
+            requestUri.Append(Constants.WSWithEvents);
 
             return requestUri.ToString();
         }

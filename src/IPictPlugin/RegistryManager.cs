@@ -53,7 +53,7 @@ namespace IPictPlugin
 		{
 			const string primaryAdress = "http://geotag-service.example:8080/gtg/service/find";
 
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
 				var primaryAdressRegistry = (string)key.GetValue("PrimaryServerAddress");
@@ -68,7 +68,7 @@ namespace IPictPlugin
 
         public string GetUsersEmail()
         {
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+            RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
             if (key != null)
             {
                 var email = (string)key.GetValue("UserEmail");
@@ -80,7 +80,7 @@ namespace IPictPlugin
 
 		public string GetUserID()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
 				var uid = (string)key.GetValue("UserID");
@@ -92,7 +92,7 @@ namespace IPictPlugin
 
 		public string GetUserPassword()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
 				var pswd = key.GetValue("UserPassword");
@@ -105,7 +105,7 @@ namespace IPictPlugin
 
 		public string GetDebugPath()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
 				var debugPath = (string)key.GetValue("DebugFile");
@@ -117,7 +117,7 @@ namespace IPictPlugin
 
 		public bool IsDebug()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}");
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
 				var debug = (string)key.GetValue("Debug");
@@ -132,7 +132,7 @@ namespace IPictPlugin
 
 	    public bool SaveUserEmail(string email)
 	    {
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
 		    if(key != null)
 		    {
 			    key.SetValue("UserEmail", email);
@@ -143,7 +143,7 @@ namespace IPictPlugin
 
 		public bool SaveUserID(string userID)
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
 			if(key != null)
 			{
 				key.SetValue("UserID", userID);
@@ -154,7 +154,7 @@ namespace IPictPlugin
 
 		public bool SaveUserPassword(string password)
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows Live\Photo Gallery\Extensibility\{DD181DD0-9791-4c46-94C5-14D98C03DFF2}", RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.SetValue);
 			if(key != null)
 			{
 				key.SetValue("UserPassword", ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));

@@ -89,11 +89,11 @@ namespace IPictPlugin.Views
 					isException = true;
 					if (!String.IsNullOrEmpty(wsEx.Message))
 					{
-						MessageBox.Show(String.Format("Server failed processing with message : {0}", wsEx.Message), "iPictDB", MessageBoxButton.OK, MessageBoxImage.Error);
+						MessageBox.Show(String.Format(Constants.MesServerError, wsEx.Message), Constants.CapWindowTitle, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
 					else
 					{
-						MessageBox.Show("There was problems during communication with web services, please try again or contact support.", "iPictDB", MessageBoxButton.OK, MessageBoxImage.Error);
+						MessageBox.Show(Constants.MesBadResponse, Constants.CapWindowTitle, MessageBoxButton.OK, MessageBoxImage.Error);
 					}
 					
 					Dispatcher.Invoke(new Action(() =>

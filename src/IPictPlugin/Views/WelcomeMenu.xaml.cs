@@ -26,14 +26,14 @@ namespace IPictPlugin.Views
 		{
             if (!isInitialized)
             {
-                if (string.IsNullOrEmpty(Email) || Email == "")
+                if (string.IsNullOrEmpty(Email) || Email == Constants.defEmail)
                 {
-                    txtBlkWelcome.Text = "Please specify processing email. We need it in order to get Geo tags from iPictDB!";
+                    txtBlkWelcome.Text = Constants.MesDefaultOrEmpty;
                     btnTag.IsEnabled = false;
                 }
                 else
                 {
-                    this.txtBlkWelcome.Text = String.Format("Processing email : {0}.", Email);
+                    this.txtBlkWelcome.Text = String.Format(Constants.MesCurrentEmail, Email);
                 }
                 
             }
