@@ -92,11 +92,11 @@ namespace IPictPlugin
 				var responseString = streamReader.ReadToEnd();
 				if (!responseString.Contains("<status>FAIL</status>"))
 				{
-					var localfilingIndex = responseString.IndexOf("<message>");
-					if (localfilingIndex != -1)
+					var messageStart = responseString.IndexOf("<message>");
+					if (messageStart != -1)
 					{
-						var endOfEntryIndex = responseString.IndexOf("</message>");
-						result = responseString.Substring(localfilingIndex, endOfEntryIndex - localfilingIndex).Replace("<message>",
+						var messageEnd = responseString.IndexOf("</message>");
+						result = responseString.Substring(messageStart, messageEnd - messageStart).Replace("<message>",
 						                                                                                         string.Empty);
 						logger.Info("request successful, with keywords : " + result);
 					}
@@ -163,9 +163,9 @@ namespace IPictPlugin
 
         private string GetDoubleValueInProperFormat(double number)
         {
-            var currentCulture = new NumberFormatInfo();
-            currentCulture.NumberDecimalSeparator = ".";
-            return number.ToString(currentCulture);
+            var numberFormat = new NumberFormatInfo();
+            numberFormat.NumberDecimalSeparator = ".";
+            return number.ToString(numberFormat);
         }
         #endregion
     }

@@ -162,18 +162,18 @@ namespace IPictPlugin
              var frame = BitmapFrame.Create(decoder.Frames[0],
              decoder.Frames[0].Thumbnail, metadata, decoder.ColorContexts);
 
-             BitmapEncoder outputImageStream = GetEncoder();
+             BitmapEncoder encoder = GetEncoder();
 
              var isSaved = false;
              try
              {
-                if (outputImageStream != null)
+                if (encoder != null)
                 {
-                    outputImageStream.Frames.Add(frame);
+                    encoder.Frames.Add(frame);
 
                     using (var outputStream = File.Open(fileWrapper.Filename, FileMode.Create, FileAccess.ReadWrite))
                     {
-                        outputImageStream.Save(outputStream);
+                        encoder.Save(outputStream);
                     }
                 }
                 isSaved = true;
@@ -235,14 +235,14 @@ namespace IPictPlugin
           if (decoder != null)
           {
              BitmapMetadata data = (BitmapMetadata)decoder.Frames[0].Metadata;
-             string direct = (string)data.GetQuery(queryDirection);
-             ulong[] latCoordinates = (ulong[])data.GetQuery(queryValue);
+             string direction = (string)data.GetQuery(queryDirection);
+             ulong[] coordinates = (ulong[])data.GetQuery(queryValue);
 
-             if (direct != null && latCoordinates != null)
+             if (direction != null && coordinates != null)
              {
-                result = ConvertCoordinate(latCoordinates);
+                result = ConvertCoordinate(coordinates);
 
-                if (direct == opp)
+                if (direction == opp)
                 {
                    result = (result == null) ? (double?)null : -result.Value;
                 }

@@ -19,7 +19,7 @@ namespace IPictPlugin.Views
 		private static ILog logger = LogManager.GetLogger(typeof(IPictPluginImpl).Name);
 		private readonly BackgroundWorker worker;
 		private IList<ImageFileWrapper> listOfFiles;
-		int i = 0;
+		int fileIndex = 0;
 		private bool isException = false;
 		#endregion
 
@@ -77,11 +77,11 @@ namespace IPictPlugin.Views
 				try
 				{
 					int increment = 100 / listOfFiles.Count;
-					for (i = 0; i < listOfFiles.Count && !worker.CancellationPending; i++)
+					for (fileIndex = 0; fileIndex < listOfFiles.Count && !worker.CancellationPending; fileIndex++)
 					{
-						ImageFileWrapper file = listOfFiles[i];
+						ImageFileWrapper file = listOfFiles[fileIndex];
 						MetadataProcessor.Instance.ProcessImage(file);
-						worker.ReportProgress((i+1) * increment, file);
+						worker.ReportProgress((fileIndex+1) * increment, file);
 					}
 				}
 				catch (WebServiceException wsEx)
@@ -126,10 +126,10 @@ namespace IPictPlugin.Views
 		private void BackgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
 		{
 			var file = e.UserState as ImageFileWrapper;
-			if ((i+1) < listOfFiles.Count)
+			if ((fileIndex+1) < listOfFiles.Count)
 			{
-				lblDetail.Content = listOfFiles[i + 1].Filename;
-				lblProc.Content = String.Format(filesProcessedTemplate, i + 1, listOfFiles.Count);
+				lblDetail.Content = listOfFiles[fileIndex + 1].Filename;
+				lblProc.Content = String.Format(filesProcessedTemplate, fileIndex + 1, listOfFiles.Count);
 			}
 			progressBar1.Value = e.ProgressPercentage;
 		}
