@@ -79,7 +79,7 @@ namespace IPictPlugin
 			if (count != 0)
 			{
 				var files = new List<string>();
-				for (int i = 0; i < (long)count; i++)
+				for (int i = 0; i < count; i++)
 				{
 					System.Text.StringBuilder itemName = new System.Text.StringBuilder(499);
 					DragQueryFile(medium.unionmember, i, itemName, 499);

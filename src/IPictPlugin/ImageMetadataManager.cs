@@ -260,9 +260,7 @@ namespace IPictPlugin
 
           double d = deg + (min / 60) + (sec / 3600);
 
-          double result = Math.Floor(d * 1000000) / 1000000;
-
-          return result;
+          return Math.Floor(d * 1000000) / 1000000;
        }
 
        private static double splitLongAndDivide(ulong number)
@@ -272,7 +270,7 @@ namespace IPictPlugin
           int x = BitConverter.ToInt32(buffer, 0);
           int y = BitConverter.ToInt32(buffer, 4);
 
-          return (double)x / (double)y;
+          return (double)x / y;
        }
 
        

@@ -71,8 +71,7 @@ namespace IPictPlugin
             RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
             if (key != null)
             {
-                var email = (string)key.GetValue("UserEmail");
-		        return email;
+                return (string)key.GetValue("UserEmail");
             }
             else
                 return null;
@@ -83,8 +82,7 @@ namespace IPictPlugin
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
-				var uid = (string)key.GetValue("UserID");
-				return uid;
+				return (string)key.GetValue("UserID");
 			}
 			else
 				return null;
@@ -108,8 +106,7 @@ namespace IPictPlugin
 			RegistryKey key = Registry.CurrentUser.OpenSubKey(Constants.RegKey);
 			if (key != null)
 			{
-				var debugPath = (string)key.GetValue("DebugFile");
-				return debugPath;
+				return (string)key.GetValue("DebugFile");
 			}
 			else
 				return null;

@@ -125,7 +125,6 @@ namespace IPictPlugin.Views
 
 		private void BackgroundWorker_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
 		{
-			var file = e.UserState as ImageFileWrapper;
 			if ((fileIndex+1) < listOfFiles.Count)
 			{
 				lblDetail.Content = listOfFiles[fileIndex + 1].Filename;
